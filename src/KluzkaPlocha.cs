@@ -15,7 +15,8 @@ public class KluzkaPlocha : MonoBehaviour
         if (carPlayer != null)
         {
             // Auto s upgradem Ještěrka bahno neovlivní
-            if (carPlayer.GetComponent<Upgrade_Jesterka>() != null)
+            Upgrade_Jesterka lizard = carPlayer.GetComponent<Upgrade_Jesterka>();
+            if (lizard != null && lizard.hasUpgrade)
             {
                 Debug.Log("Ještěrka proklouzla bahnem bez ztráty kytičky!");
             }
@@ -33,7 +34,8 @@ public class KluzkaPlocha : MonoBehaviour
         Player carPlayer = other.GetComponentInParent<Player>();
         if (carPlayer != null)
         {
-            if (carPlayer.GetComponent<Upgrade_Jesterka>() == null)
+            Upgrade_Jesterka lizard = carPlayer.GetComponent<Upgrade_Jesterka>();
+            if (lizard == null || !lizard.hasUpgrade)
             {
                 // Zpět na asfalt (předpokládáme výchozí hodnoty 15 a 2.5)
                 carPlayer.normal_grip = 15f;

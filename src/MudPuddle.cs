@@ -168,6 +168,10 @@ public class MudPuddle : MonoBehaviour
 
             // Zápis upravené rychlosti zpátky do Rigidbody (Y hodnota zůstane beze změny kvůli gravitaci)
             rb.linearVelocity = new Vector3(horizontalVelocity.x, rb.linearVelocity.y, horizontalVelocity.z);
+
+            // A Player kart keeps its speed in current_speed, which replaces the velocity every step.
+            Player car = rb.GetComponent<Player>();
+            if (car != null) car.current_speed = horizontalVelocity.magnitude * Mathf.Sign(car.current_speed);
         }
     }
 }

@@ -63,14 +63,17 @@ public class UpgradeManager : MonoBehaviour
         {
             case UpgradeType.Chrt:
                 currentUpgradeScript = gameObject.AddComponent<Upgrade_Chrt>();
+                ((Upgrade_Chrt)currentUpgradeScript).hasUpgrade = true;
                 break;
             
             case UpgradeType.Jesterka:
                 currentUpgradeScript = gameObject.AddComponent<Upgrade_Jesterka>();
+                ((Upgrade_Jesterka)currentUpgradeScript).hasUpgrade = true;
                 break;
             
             case UpgradeType.Kanec:
                 currentUpgradeScript = gameObject.AddComponent<Upgrade_Kanec>();
+                ((Upgrade_Kanec)currentUpgradeScript).hasUpgrade = true;
                 break;
             
             case UpgradeType.Ptak:
