@@ -25,6 +25,7 @@ public class Game
             registered = true;
         }
         Application.isQuitting = false;
+        PlayerLoop.Reset();
         foreach (KeyCode key in Enum.GetValues(typeof(KeyCode))) Input.SetKey(key, false);
         UnityEngine.Random.InitState(seed);
         if (scene == null) SceneManager.LoadScene(0);

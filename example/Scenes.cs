@@ -114,7 +114,7 @@ public static class Scenes
         // Ground, the dirt patch and the obstacle on "Prekazka", straight ahead of the grid.
         var floor = Make("Ground", new Vector3(0f, -0.5f, 0f));
         floor.layer = GroundLayer;
-        Box(floor, new Vector3(600f, 1f, 600f));
+        Box(floor, new Vector3(2000f, 1f, 2000f));
         Material floorMaterial = new Material("TrackFloor");
         floorMaterial.SetFloat("_Smoothness", 0f);
         floor.AddComponent<MeshRenderer>().sharedMaterial = floorMaterial;

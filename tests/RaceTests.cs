@@ -92,11 +92,83 @@ public class RaceTests
         Assert.Equal(4, rows.Length);
         string playerRow = rows.Single(r => r.Contains(play.Kart.playerName));
         Assert.Matches(@"<pos=70%>0\d:\d\d\.\d\d$", playerRow);
-        Assert.True(play.Drive(0f) || true);
         play.Run("wait 30");
         rows = start.resultsListText.text.Split("\n\n", System.StringSplitOptions.RemoveEmptyEntries);
         Assert.DoesNotContain("--:--.--", start.resultsListText.text);
         Assert.Equal(start.botScripts.Concat(new[] { play.Kart }).OrderByDescending(r => r.raceScore).Select(r => r.playerName), rows.Select(r => r.Substring(3, r.IndexOf(" <pos") - 3)));
+    }
+
+    [Fact]
+    public void CheckpointsCountOnlyInOrderAndTheFinishOnlyAfterAllOfThem()
+    {
+        var play = new Play();
+        play.StartRace();
+        play.Run("hold DownArrow 3.5");
+        Assert.True(play.Kart.transform.position.z < -36f);
+        Assert.Equal(0, play.Kart.lastCheckpoint);
+        Assert.True(play.Drive(20f, () => play.Kart.lastCheckpoint == 1));
+        Assert.Equal(1, play.Kart.currentLap);
+        Assert.True(play.Drive(20f, () => play.Kart.lastCheckpoint == 3));
+        Assert.True(play.Drive(20f, () => play.Kart.currentLap == 2));
+        Assert.Equal(0, play.Kart.lastCheckpoint);
+    }
+
+    [Fact]
+    public void PositionComesFromLapCheckpointAndDistanceToTheNextCheckpoint()
+    {
+        var play = new Play();
+        StartManager start = Play.Find<StartManager>();
+        play.Run("wait 0.1");
+        Assert.Equal("1st", start.positionText.text);
+        play.Run("press Return", "wait 6");
+        Assert.Equal("4th", start.positionText.text);
+        Player[] racers = start.botScripts.Append(play.Kart).ToArray();
+        Assert.All(racers, r => Assert.Equal(r.currentLap * 10000f + r.lastCheckpoint * 1000f - Vector3.Distance(r.transform.position, start.checkpointPositions[r.lastCheckpoint].position), r.raceScore, 1));
+    }
+
+    [Fact]
+    public void RPutsThePlayerBackStoppedAtItsLastCheckpointAndAStuckBotIsPutBack()
+    {
+        var play = new Play();
+        Transform finish = Play.Named("Finish").transform;
+        var wall = new GameObject("Wall");
+        wall.transform.position = new Vector3(-62f, 1.5f, 33f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(12f, 3f, 1f);
+        play.StartRace();
+        play.Run("hold UpArrow 1.2", "press R");
+        Assert.True(Vector3.Distance(finish.position + Vector3.up * 1.5f, play.Kart.transform.position) < 0.1f);
+        Assert.Equal(finish.eulerAngles.y, play.Kart.transform.eulerAngles.y, 1);
+        Assert.Equal(0f, play.Kart.current_speed);
+
+        Player bot = play.Bot(2);
+        for (int frame = 0; frame < 300 && !play.Log.ToString().Contains("Bot Mlynář se resetuje"); frame++) PlayerLoop.Frame();
+        Assert.Contains("Bot Mlynář se resetuje! Důvod: Fyzicky zaseknutý o překážku", play.Log.ToString());
+        Assert.True(Vector3.Distance(finish.position + Vector3.up * 1.5f, bot.transform.position) < 0.1f);
+        Assert.Equal(0f, bot.current_speed);
+    }
+
+    [Fact]
+    public void BotsFollowTheWaypointsTakeBothBranchesDriftRubberBandAndUseUpgrades()
+    {
+        var play = new Play();
+        StartManager start = Play.Find<StartManager>();
+        BotBrain[] brains = start.botScripts.Select(b => b.GetComponent<BotBrain>()).ToArray();
+        var targets = new System.Collections.Generic.HashSet<string>();
+        bool drifted = false, usedUpgrade = false;
+        play.StartRace();
+        for (int frame = 0; frame < 60 * 25; frame++)
+        {
+            PlayerLoop.Frame();
+            foreach (BotBrain b in brains) targets.Add(b.currentTargetNode.name);
+            drifted |= start.botScripts.Any(b => b.isDrifting);
+            usedUpgrade |= start.botScripts.Any(b => b.GetComponent<Upgrade_Chrt>().isUpgradeActive || b.GetComponent<Upgrade_Jesterka>().isUpgradeActive || b.GetComponent<Upgrade_Kanec>().isUpgradeActive);
+        }
+        Assert.All(start.botScripts, b => Assert.True(b.currentLap >= 2));
+        Assert.Contains("Waypoint90", targets);
+        Assert.Contains("Waypoint90Outer", targets);
+        Assert.True(drifted);
+        Assert.True(usedUpgrade);
+        Assert.All(start.botScripts, b => Assert.True(b.raceScore - play.Kart.raceScore > 600f && b.vInput <= brains[0].letPlayerCatchUp));
     }
 
     static int Rolls(Play play) => play.Log.ToString().Split("[JESKYNĚ] Posílám").Length - 1;

@@ -166,15 +166,22 @@ namespace UnityEngine
 
         static float Axis(Vector3 v, int axis) => axis == 0 ? v.x : axis == 1 ? v.y : v.z;
 
-        // Pushes the bodies apart and takes away the velocity that goes into the surface.
+        // Pushes the bodies apart and takes away the velocity that goes into the surface, with Unity's default friction.
         static void Separate(Rigidbody a, Rigidbody b, Vector3 normal, float depth)
         {
             float share = b == null ? 1f : 0.5f;
             a.transform.position += normal * (depth * share);
-            a.linearVelocity -= normal * Math.Min(0f, Vector3.Dot(a.linearVelocity, normal));
+            Stop(a, normal);
             if (b == null) return;
             b.transform.position -= normal * (depth * share);
-            b.linearVelocity -= normal * Math.Max(0f, Vector3.Dot(b.linearVelocity, normal));
+            Stop(b, -normal);
+        }
+
+        static void Stop(Rigidbody body, Vector3 normal)
+        {
+            float into = Math.Min(0f, Vector3.Dot(body.linearVelocity, normal));
+            Vector3 along = body.linearVelocity - normal * Vector3.Dot(body.linearVelocity, normal);
+            body.linearVelocity -= normal * into + along * Math.Min(1f, -0.6f * into / Math.Max(along.magnitude, 1e-6f));
         }
 
         static void Dispatch(Collider a, Collider b, Vector3 normal, string phase)

@@ -91,6 +91,9 @@ namespace UnityEngine
             foreach (MonoBehaviour b in Running().Where(b => b.enabled && b.started)) Send(b, method);
         }
 
+        // A new run of the game: time starts again from zero.
+        public static void Reset() => Time.frameCount = Time.fixedSteps = 0;
+
         public static void Frame()
         {
             SceneManager.LoadPending();
