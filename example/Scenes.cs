@@ -147,12 +147,12 @@ public static class Scenes
 
         // Two mud-puddle patterns on the track; rain turns one of them on.
         Material mud = Paint("Mud", "_BaseColor", new Color(0.35f, 0.22f, 0.1f, 1f));
-        GameObject Puddle(string name, Vector3 position, Transform parent, bool prefab = false)
+        GameObject Puddle(string name, Vector3 position, Transform parent, float size, bool prefab = false)
         {
             var p = new GameObject(name, prefab);
             if (parent != null) p.transform.parent = parent;
             p.transform.position = position;
-            Box(p, new Vector3(10f, 2f, 10f), true);
+            Box(p, new Vector3(size, 2f, size), true);
             p.AddComponent<MeshRenderer>().sharedMaterial = mud;
             p.AddComponent<MudPuddle>();
             return p;
@@ -160,10 +160,10 @@ public static class Scenes
         weather.puddlePatterns = new[] { new[] { 155f, 165f, 175f }, new[] { 245f, 255f, 265f } }.Select((angles, i) =>
         {
             var pattern = Make("PuddlePattern" + (i + 1), Vector3.zero);
-            foreach (float a in angles) Puddle("Puddle" + a, OnTrack(a), pattern.transform);
+            foreach (float a in angles) Puddle("Puddle" + a, OnTrack(a), pattern.transform, 6f);
             return pattern;
         }).ToArray();
-        GameObject puddlePrefab = Puddle("MudPuddle", Vector3.zero, null, true);
+        GameObject puddlePrefab = Puddle("MudPuddle", Vector3.zero, null, 3f, true);
 
         // Waypoints every 30 degrees; after 60 the way splits past the two cave entrances and meets again at 120.
         WaypointNode Node(string name, Vector3 position) => Make(name, position).AddComponent<WaypointNode>();
@@ -206,10 +206,10 @@ public static class Scenes
         audio.nightAmbient = Clip("NightAmbient");
         audio.rainAmbient = Clip("RainAmbient");
 
-        // Karts: the player and three bots on the grid, each able to carry the three cave animals.
-        Player Kart(string name, string tag, float offset)
+        // Karts: the player and, behind it on the grid, three bots, each able to carry the three cave animals.
+        Player Kart(string name, string tag, Vector3 offset)
         {
-            var kart = Make(name, Grid + new Vector3(offset, 0f, 0f));
+            var kart = Make(name, Grid + offset);
             kart.tag = tag;
             Box(kart, new Vector3(2.5f, 1f, 2.5f));
             Player p = kart.AddComponent<Player>();
@@ -230,8 +230,8 @@ public static class Scenes
             kart.AddComponent<Upgrade_Kanec>().boarVisuals = new[] { Child("BoarTusks", kart, Vector3.forward, false).gameObject };
             return p;
         }
-        Player player = Kart("Rytíř Bezejmenný", "Player", 0f);
-        Player[] bots = new[] { ("Dřevorubec", -5f), ("Kovář", -10f), ("Mlynář", -15f) }.Select(b =>
+        Player player = Kart("Rytíř Bezejmenný", "Player", Vector3.zero);
+        Player[] bots = new[] { ("Dřevorubec", new Vector3(-7f, 0f, -6f)), ("Kovář", new Vector3(-13f, 0f, -12f)), ("Mlynář", new Vector3(-19f, 0f, -18f)) }.Select(b =>
         {
             Player bot = Kart(b.Item1, "Bot", b.Item2);
             BotBrain brain = bot.gameObject.AddComponent<BotBrain>();

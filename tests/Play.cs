@@ -27,7 +27,7 @@ public class Play
         foreach (string c in commands) Game.Run(c);
     }
 
-    public void StartRace() => Run("press Return", "wait 4");
+    public void StartRace() => Run("press Return", "wait 3");
 
     // Holds Up and steers with Left and Right toward the track a little ahead, until the condition holds.
     public bool Drive(float seconds, Func<bool> until = null)

@@ -131,19 +131,20 @@ public class RaceTests
     {
         var play = new Play();
         Transform finish = Play.Named("Finish").transform;
+        Player bot = play.Bot(2);
+        Vector3 grid = bot.transform.position;
         var wall = new GameObject("Wall");
-        wall.transform.position = new Vector3(-62f, 1.5f, 33f);
-        wall.AddComponent<BoxCollider>().size = new Vector3(12f, 3f, 1f);
+        wall.transform.position = grid + new Vector3(0f, 1f, 8f);
+        wall.AddComponent<BoxCollider>().size = new Vector3(24f, 3f, 1f);
         play.StartRace();
         play.Run("hold UpArrow 1.2", "press R");
         Assert.True(Vector3.Distance(finish.position + Vector3.up * 1.5f, play.Kart.transform.position) < 0.1f);
         Assert.Equal(finish.eulerAngles.y, play.Kart.transform.eulerAngles.y, 1);
         Assert.Equal(0f, play.Kart.current_speed);
 
-        Player bot = play.Bot(2);
         for (int frame = 0; frame < 300 && !play.Log.ToString().Contains("Bot Mlynář se resetuje"); frame++) PlayerLoop.Frame();
         Assert.Contains("Bot Mlynář se resetuje! Důvod: Fyzicky zaseknutý o překážku", play.Log.ToString());
-        Assert.True(Vector3.Distance(finish.position + Vector3.up * 1.5f, bot.transform.position) < 0.1f);
+        Assert.True(Vector3.Distance(grid + Vector3.up * 1.5f, bot.transform.position) < 0.1f);
         Assert.Equal(0f, bot.current_speed);
     }
 
