@@ -18,6 +18,8 @@ public static class Scenes
     public const float Radius = 72f;
     // The player's place on the grid: holding Up and Right from here settles on the track's circle.
     public static readonly Vector3 Grid = new Vector3(-52.1f, 0.5f, 27.8f);
+    // Straight ahead of the grid, past the obstacle, the ground ends in a drop of 10.
+    public const float Ledge = 160f;
 
     public static void Register()
     {
@@ -111,10 +113,13 @@ public static class Scenes
     {
         LayerMask ground = LayerMask.GetMask("Ground");
 
-        // Ground, the dirt patch and the obstacle on "Prekazka", straight ahead of the grid.
-        var floor = Make("Ground", new Vector3(0f, -0.5f, 0f));
+        // Ground with a drop at the ledge, the dirt patch and the obstacle on "Prekazka", straight ahead of the grid.
+        var floor = Make("Ground", new Vector3(0f, -0.5f, (Ledge - 200f) / 2f));
         floor.layer = GroundLayer;
-        Box(floor, new Vector3(2000f, 1f, 2000f));
+        Box(floor, new Vector3(400f, 1f, Ledge + 200f));
+        var pit = Make("Pit", new Vector3(0f, -10.5f, Ledge + 200f));
+        pit.layer = GroundLayer;
+        Box(pit, new Vector3(400f, 1f, 400f));
         Material floorMaterial = new Material("TrackFloor");
         floorMaterial.SetFloat("_Smoothness", 0f);
         floor.AddComponent<MeshRenderer>().sharedMaterial = floorMaterial;
