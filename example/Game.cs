@@ -92,9 +92,11 @@ public class Game
         {
             TextMeshProUGUI label = ui.GetComponent<TextMeshProUGUI>();
             Image image = ui.GetComponent<Image>();
+            if (label == null && image == null && ui.childCount > 0) continue;
             text.Append($"  [{ui.name}]");
             if (label != null) text.Append($" \"{label.text.Replace("\n\n", " | ").TrimEnd(' ', '|')}\"");
             if (image != null && image.enabled) text.Append($" image={image.sprite?.name ?? "none"} fill={image.fillAmount:F2}");
+            if (label == null && image == null) text.Append($" turned {ui.localEulerAngles.z:F0}");
             text.Append('\n');
         }
         WeatherManager weather = UnityEngine.Object.FindFirstObjectByType<WeatherManager>();

@@ -14,7 +14,7 @@ public class WeatherTests
         play.Run("wait 0.5", "call ChangeWeather Rain", "wait 2.5");
         Assert.Equal(WeatherType.Rain, weather.currentWeather);
         Assert.InRange(weather.mainLight.intensity, 0.73f, 1.19f);
-        Assert.False(weather.allRainVFX.Any(v => v.isPlaying));
+        Assert.DoesNotContain(weather.allRainVFX, v => v.isPlaying);
         GameObject[] on = weather.puddlePatterns.Where(p => p.activeSelf).ToArray();
         Assert.Single(on);
         play.Run("wait 2.6");
@@ -26,7 +26,7 @@ public class WeatherTests
         Assert.True(weather.allRainVFX.All(v => v.isPlaying));
 
         play.Run("call ChangeWeather Clear", "wait 0.1");
-        Assert.False(weather.allRainVFX.Any(v => v.isPlaying));
+        Assert.DoesNotContain(weather.allRainVFX, v => v.isPlaying);
         MudPuddle[] puddles = on[0].GetComponentsInChildren<MudPuddle>();
         Assert.All(puddles, p => Assert.False(p.GetComponent<Collider>().enabled));
         play.Run("wait 3");

@@ -4,7 +4,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class AudioClip : Object { }
+    public class AudioClip : Object
+    {
+        public float length { get; set; } = 1f;
+    }
     public class Sprite : Object { }
     public class Texture2D : Object { }
 
@@ -13,12 +16,13 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public float pitch = 1f, volume = 1f;
-        public bool isPlaying { get; private set; }
+        float started = float.NaN;
+        public bool isPlaying => clip != null && (loop || Time.time - started < clip.length);
         // The host's side: every clip played with PlayOneShot, in order.
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
 
-        public void Play() => isPlaying = clip != null;
-        public void Stop() => isPlaying = false;
+        public void Play() => started = Time.time;
+        public void Stop() => started = float.NaN;
         public void PlayOneShot(AudioClip oneShot) => oneShots.Add(oneShot);
     }
 
