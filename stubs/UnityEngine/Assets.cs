@@ -17,7 +17,7 @@ namespace UnityEngine
         public bool loop;
         public float pitch = 1f, volume = 1f;
         float started = float.NaN;
-        public bool isPlaying => clip != null && (loop || Time.time - started < clip.length);
+        public bool isPlaying => clip != null && !float.IsNaN(started) && (loop || Time.time - started < clip.length);
         // The host's side: every clip played with PlayOneShot, in order.
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
 
