@@ -103,7 +103,13 @@ public class Game
         if (weather != null)
         {
             text.Append($"  weather {weather.currentWeather}, light {weather.mainLight.intensity:F2}, wet floor {weather.floorMaterial.GetFloat("_Smoothness"):F2}");
-            text.Append($", rain {(weather.allRainVFX.Any(v => v.isPlaying && v.gameObject.activeInHierarchy) ? "on" : "off")}\n");
+            text.Append($", rain {string.Join(", ", weather.allRainVFX.Select(v => v.name + (v.isPlaying && v.gameObject.activeInHierarchy ? " on" : " off")))}\n");
+        }
+        CaveSignManager signs = UnityEngine.Object.FindFirstObjectByType<CaveSignManager>();
+        if (signs != null) text.Append($"  cave signs: {signs.leftSign.sprite?.name ?? "none"} | {signs.rightSign.sprite?.name ?? "none"}\n");
+        foreach (Transform t in UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Where(t => t.gameObject.layer == LayerMask.NameToLayer("Prekazka")))
+        {
+            text.Append($"  obstacle {t.name} at {t.position}\n");
         }
         foreach (Player p in UnityEngine.Object.FindObjectsByType<Player>(FindObjectsSortMode.None))
         {
@@ -115,7 +121,14 @@ public class Game
                 if (has) held.Add(u.GetType().Name.Replace("Upgrade_", "") + (active ? " (active)" : ""));
             }
             text.Append($"  {p.playerName}: at {p.transform.position}, speed {p.current_speed:F1}, lap {p.currentLap}, checkpoint {p.lastCheckpoint}");
-            text.Append($"{(held.Count > 0 ? ", holds " + string.Join(", ", held) : "")}{(p.isKnockedOut ? ", knocked out" : "")}{(p.enabled ? "" : ", frozen")}\n");
+            text.Append($", grip {p.normal_grip:F1}{(p.isDrifting ? ", drifting" : "")}{(held.Count > 0 ? ", holds " + string.Join(", ", held) : "")}");
+            text.Append($"{(p.isKnockedOut ? ", knocked out" : "")}{(p.enabled ? "" : ", frozen")}\n");
+            DustController dust = p.GetComponent<DustController>();
+            if (dust != null)
+            {
+                text.Append($"    dust {(dust.dustSystems[0].emission.enabled ? "on" : "off")}, drift marks {(p.GetComponent<SimpleDriftMarks>().leftTrail.emitting ? "on" : "off")}");
+                text.Append($", shadow alpha {p.GetComponent<VehicleBlobShadow>().shadowVisual.GetComponent<Renderer>().sharedMaterial.color.a:F2}, camera at {Camera.main.transform.position}\n");
+            }
         }
         foreach (BotDriver d in UnityEngine.Object.FindObjectsByType<BotDriver>(FindObjectsSortMode.None))
         {

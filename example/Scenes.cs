@@ -117,9 +117,9 @@ public static class Scenes
         var floor = Make("Ground", new Vector3(0f, -0.5f, (Ledge - 200f) / 2f));
         floor.layer = GroundLayer;
         Box(floor, new Vector3(400f, 1f, Ledge + 200f));
-        var pit = Make("Pit", new Vector3(0f, -10.5f, Ledge + 200f));
+        var pit = Make("Pit", new Vector3(0f, -10.5f, 0f));
         pit.layer = GroundLayer;
-        Box(pit, new Vector3(400f, 1f, 400f));
+        Box(pit, new Vector3(2000f, 1f, 2000f));
         Material floorMaterial = new Material("TrackFloor");
         floorMaterial.SetFloat("_Smoothness", 0f);
         floor.AddComponent<MeshRenderer>().sharedMaterial = floorMaterial;

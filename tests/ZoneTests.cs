@@ -44,6 +44,17 @@ public class ZoneTests
     }
 
     [Fact]
+    public void AnAnimalFromThe2DZoneIsHeldSoEUsesIt()
+    {
+        var play = new Play();
+        play.StartRace();
+        play.Run("call SetPendingUpgrade Chrt", "hold UpArrow 1.2", "press E");
+        Upgrade_Chrt hound = play.Kart.GetComponents<Upgrade_Chrt>()[1];
+        Assert.True(hound.hasUpgrade && hound.isUpgradeActive);
+        Assert.Equal("Chrt", play.Kart.GetComponent<UpgradeManager>().uiUpgradeText.text);
+    }
+
+    [Fact]
     public void LeavingThe2DZoneWithNothingPendingChangesNoUpgrade()
     {
         var play = new Play();
