@@ -140,7 +140,5 @@ namespace UnityEngine
                 if (this is MonoBehaviour b) PlayerLoop.Refresh(b);
             }
         }
-
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
     }
 }

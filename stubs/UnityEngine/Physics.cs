@@ -74,8 +74,6 @@ namespace UnityEngine
         public Collider collider;
         public ContactPoint[] contacts;
         public GameObject gameObject => collider.attachedRigidbody?.gameObject ?? collider.gameObject;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
-        public Transform transform => gameObject.transform;
     }
 
     public struct RaycastHit
@@ -83,8 +81,6 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
     }
 
     public static class Physics
@@ -97,8 +93,9 @@ namespace UnityEngine
         internal static void Simulate()
         {
             float dt = Time.fixedDeltaTime;
-            List<Collider> colliders = PlayerLoop.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
-            foreach (Rigidbody body in colliders.Select(c => c.attachedRigidbody).Where(b => b != null).Distinct().ToList()) body.Integrate(dt);
+            List<GameObject> active = PlayerLoop.SceneObjects().Where(g => g.activeInHierarchy).ToList();
+            foreach (Rigidbody body in active.SelectMany(g => g.components.OfType<Rigidbody>()).ToList()) body.Integrate(dt);
+            List<Collider> colliders = active.SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
 
             var now = new Dictionary<(Collider, Collider), Vector3>();
             for (int i = 0; i < colliders.Count; i++)

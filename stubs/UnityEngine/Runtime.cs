@@ -46,7 +46,6 @@ namespace UnityEngine
 
         public static void SetLayerName(int layer, string name) => names[layer] = name;
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => names[layer] ?? "";
         public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Sum(l => 1 << l);
     }
 }
