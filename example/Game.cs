@@ -51,8 +51,9 @@ public class Game
             case "press":
             case "hold":
                 KeyCode[] keys = words.Skip(1).Take(words.Length - (words[0] == "hold" ? 2 : 1)).Select(k => Enum.Parse<KeyCode>(k, true)).ToArray();
+                float seconds = words[0] == "hold" ? Number(words[^1]) : 0f;
                 foreach (KeyCode key in keys) Input.SetKey(key, true);
-                if (words[0] == "hold") Wait(Number(words[^1]));
+                if (words[0] == "hold") Wait(seconds);
                 else PlayerLoop.Frame();
                 foreach (KeyCode key in keys) Input.SetKey(key, false);
                 PlayerLoop.Frame();

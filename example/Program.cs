@@ -10,7 +10,14 @@ public static class Program
         string line;
         while (!Application.isQuitting && (line = Console.ReadLine()) != null)
         {
-            Console.Write(game.Run(line));
+            try
+            {
+                Console.Write(game.Run(line));
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            {
+                Console.WriteLine($"cannot read '{line}': {e.Message}");
+            }
         }
     }
 }
