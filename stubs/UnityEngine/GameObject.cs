@@ -98,16 +98,6 @@ namespace UnityEngine
             foreach (Transform child in transform) found.AddRange(child.gameObject.GetComponentsInChildren<T>());
             return found.ToArray();
         }
-
-        // Calls the named method on every component of this object that has one, as Unity's SendMessage does.
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (Component c in components.ToList())
-            {
-                MethodInfo m = PlayerLoop.FindMethod(c.GetType(), methodName);
-                if (m != null) m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value });
-            }
-        }
     }
 
     public class Component : Object

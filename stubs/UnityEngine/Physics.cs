@@ -156,12 +156,13 @@ namespace UnityEngine
                 else if (!crossed || rank <= entered) continue;
                 else entered = rank;
                 depth = side < 0f ? below : above;
-                normal = axis == 0 ? new Vector3(side, 0, 0) : axis == 1 ? new Vector3(0, side, 0) : new Vector3(0, 0, side);
+                normal = Unit(axis, side);
             }
             return true;
         }
 
         static float Axis(Vector3 v, int axis) => axis == 0 ? v.x : axis == 1 ? v.y : v.z;
+        static Vector3 Unit(int axis, float side) => axis == 0 ? new Vector3(side, 0, 0) : axis == 1 ? new Vector3(0, side, 0) : new Vector3(0, 0, side);
 
         // Pushes the bodies apart and takes away the velocity that goes into the surface, with Unity's default friction.
         static void Separate(Rigidbody a, Rigidbody b, Vector3 normal, float depth)
@@ -255,7 +256,7 @@ namespace UnityEngine
                 {
                     near = Math.Min(t1, t2);
                     float side = d > 0 ? -1f : 1f;
-                    normal = axis == 0 ? new Vector3(side, 0, 0) : axis == 1 ? new Vector3(0, side, 0) : new Vector3(0, 0, side);
+                    normal = Unit(axis, side);
                 }
                 far = Math.Min(far, Math.Max(t1, t2));
             }
