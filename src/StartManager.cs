@@ -224,13 +224,13 @@ public class StartManager : MonoBehaviour
         // Three one-second beeps: 3, 2, 1.
         for (int i = 3; i > 0; i--)
         {
-            countdownText.text = i.ToString();
+            if (countdownText != null) countdownText.text = i.ToString();
             if (audioManager != null) audioManager.PlayBeep();
             yield return new WaitForSeconds(1f);
         }
 
 
-        countdownText.text = "GO!";
+        if (countdownText != null) countdownText.text = "GO!";
 
         if (audioManager != null)
         {

@@ -63,12 +63,14 @@ public class UpgradePicker : MonoBehaviour
             lizard.hasUpgrade = false;
             lizard.isUpgradeActive = false;
             lizard.isCooldown = false;
+            lizard.StopAllCoroutines(); // Zastaví běžící schopnost (kaluže)
         }
         if (hound != null)
         {
             hound.hasUpgrade = false;
             hound.isUpgradeActive = false;
             hound.isCooldown = false;
+            hound.StopAllCoroutines();
         }
         if (boar != null)
         {

@@ -79,9 +79,18 @@ public class Upgrade_Chrt : MonoBehaviour
                 cooldownImage.fillAmount = 0f;
                 cooldownImage.gameObject.SetActive(false);
             }
+
+            // Upgrade odebrán i během schopnosti: motor se vrátí na původní hodnoty
+            if (playerScript != null)
+            {
+                playerScript.desiredMaxSpeed = originalMaxSpeed;
+                playerScript.boost_speed = originalBoostSpeed;
+                playerScript.turn_speed = originalTurnSpeed;
+                playerScript.drift_turn_speed = originalDriftTurnSpeed;
+            }
         }
 
-        // Without the upgrade the speed values are no longer eased back toward their originals.
+        // Without the upgrade nothing more is eased; the values were put back when it was lost.
         if (!hasUpgrade) return;
 
         // CD

@@ -62,6 +62,8 @@ public class Upgrade_Jesterka : MonoBehaviour
         {
             UpdateVisuals(false); // Vypnout kolíky
             visualsUpdated = false;
+            // Upgrade odebrán i během boostu: vrátí se původní maximální rychlost
+            if (playerScript != null) playerScript.desiredMaxSpeed = originalMaxSpeed;
         }
 
         // Pokud upgrade nemá, déšť na auto působí (jako na všechny)

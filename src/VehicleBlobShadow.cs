@@ -33,6 +33,7 @@ public class VehicleBlobShadow : MonoBehaviour
             // Reading .material gives this renderer its own material instance, so the fade below
             // never changes other objects that share the asset.
             if (rend != null) shadowMaterial = rend.material;
+            else if (spriteRend != null) shadowMaterial = spriteRend.material;
         }
     }
 

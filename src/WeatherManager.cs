@@ -69,7 +69,7 @@ public class WeatherManager : MonoBehaviour
             // Zabrání tomu, aby si Unity v editoru uložila ten zlomený materiál
             if (clearNightMat != null) sphereRenderer.sharedMaterial = clearNightMat; 
             if (clearRainMat != null) sphereRenderer.sharedMaterial = clearRainMat;
-            else sphereRenderer.sharedMaterial = clearRainMat; 
+            else sphereRenderer.sharedMaterial = clearNightMat; 
         }
 
         // --- ŘÁDNÝ RESET SHADERU PARTIKULÍ ---

@@ -107,6 +107,25 @@ public class CaveTests
     }
 
     [Fact]
+    public void AnAnimalTakenWhileTheHeldOnesAbilityRunsPutsTheKartsOwnSpeedAndSteeringBack()
+    {
+        var play = new Play();
+        CaveUpgradeManager cave = Play.Find<CaveUpgradeManager>();
+        play.StartRace();
+        Cave.Take(play, UpgradeType.Hound);
+        cave.leftCaveUpgrade = UpgradeType.Lizard;
+        // Stops past the pickup until it stands again, then uses the hound and backs through it.
+        play.Run("hold UpArrow 0.3", "hold DownArrow 0.8", "wait 3", "press E", "hold DownArrow 1");
+        Assert.True(Cave.Holds(play.Kart, UpgradeType.Lizard));
+        Assert.Equal(75f, play.Kart.desiredMaxSpeed, 2);
+        Assert.Equal(60f, play.Kart.turn_speed, 2);
+        cave.leftCaveUpgrade = UpgradeType.Boar;
+        play.Run("hold UpArrow 0.25", "wait 3", "press E", "hold UpArrow 1");
+        Assert.True(Cave.Holds(play.Kart, UpgradeType.Boar));
+        Assert.Equal(75f, play.Kart.desiredMaxSpeed, 2);
+    }
+
+    [Fact]
     public void TheBoarDashesAndStunsACarItHits()
     {
         var play = new Play();

@@ -34,6 +34,11 @@ public class RaceTests
         play.Run("wait 1");
         Assert.False(start.countdownText.gameObject.activeSelf);
         Assert.Equal("00:01", start.analogClock.GetFormattedTime().Substring(0, 5));
+
+        var withoutCountdownText = new Play();
+        Play.Find<StartManager>().countdownText = null;
+        withoutCountdownText.StartRace();
+        Assert.True(withoutCountdownText.Kart.enabled && Play.Find<StartManager>().analogClock.isRunning);
     }
 
     [Fact]
