@@ -146,10 +146,10 @@ public class MudPuddle : MonoBehaviour
         if (rb == null) return;
 
         // 🔥 IGNORACE HRÁČE S UPGRADEM POKUD UPGRADE AUTU AKTIVNÍ
-        Upgrade_Jesterka ijecka = rb.GetComponent<Upgrade_Jesterka>();
+        Upgrade_Jesterka jesterka = rb.GetComponent<Upgrade_Jesterka>();
         // Cars holding the Jesterka upgrade are unaffected, even when that upgrade's ability is
         // not active.
-        if (ijecka != null && ijecka.hasUpgrade)
+        if (jesterka != null && jesterka.hasUpgrade)
         {
             return; // chrání auto
         }
