@@ -215,9 +215,9 @@ public class WeatherManager : MonoBehaviour
         {
             // Rain stops as soon as the blend starts, but MudPuddle fades are only started on
             // patterns that are still active.
-            foreach (VisualEffect puddleContainer in allRainVFX)
+            foreach (VisualEffect rain in allRainVFX)
             {
-                if (puddleContainer != null) puddleContainer.Stop();
+                if (rain != null) rain.Stop();
             }
 
             foreach (GameObject pattern in puddlePatterns)
@@ -280,9 +280,9 @@ public class WeatherManager : MonoBehaviour
         // DÉŠŤ SE ZAPÍNÁ AŽ PO DOKONČENÍ PŘECHODU
         if (actRain)
         {
-            foreach (VisualEffect puddleContainer in allRainVFX)
+            foreach (VisualEffect rain in allRainVFX)
             {
-                if (puddleContainer != null) puddleContainer.Play();
+                if (rain != null) rain.Play();
             }
         }
     }
