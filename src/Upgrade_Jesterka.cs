@@ -156,10 +156,10 @@ public class Upgrade_Jesterka : MonoBehaviour
             float rZ = puddlePrefab.transform.eulerAngles.z;
 
             // Rotujeme čistě na kolmé ose!
-            Quaternion randomTilt = Quaternion.Euler(rX,rY, rZ);
+            Quaternion puddleRotation = Quaternion.Euler(rX,rY, rZ);
 
             // Instanciace louže na pozici dropPointu, po puddleLifetime zmizí
-            GameObject puddle = Instantiate(puddlePrefab, dropPoint.position, randomTilt);
+            GameObject puddle = Instantiate(puddlePrefab, dropPoint.position, puddleRotation);
             // Destroyed outright after puddleLifetime, so the puddle's own fade-out never runs for
             // these instances.
             Destroy(puddle, puddleLifetime);
