@@ -58,11 +58,11 @@ public class VehicleBlobShadow : MonoBehaviour
             shadowVisual.Rotate(90, 0, 0);
 
             // 2. VÝPOČET ROZSAHU (0 pokud na zemi, 1 pokud je ve výšce maxDISTANCE)
-            float distUi = Mathf.Clamp01(hit.distance / maxDistance);
+            float heightRatio = Mathf.Clamp01(hit.distance / maxDistance);
 
             // 3. NATAZENÍ POMOCÍ ZVĚTŠENÍ (Scale)
             // Stín se zvětší až o +2.0f ve všech osách, když auto dosáhne výšky maxDistance
-            shadowVisual.localScale = originalScale + (Vector3.one * (distUi * 2f));
+            shadowVisual.localScale = originalScale + (Vector3.one * (heightRatio * 2f));
 
             // 4. NATAŽENÍ POMOCÍ PRŮHLEDNOSTI (Alpha Fade/Natažení pozadí)
             if (shadowMaterial != null)
@@ -71,7 +71,7 @@ public class VehicleBlobShadow : MonoBehaviour
                 // half of maxDistance, alpha = lerp(1, 0.1, 0.5) = 0.55.
                 Color c = shadowMaterial.color;
                 // Průsvitnost od 1 (na zemi) do minAlpha (ve výšce maxDistance)
-                c.a = Mathf.Lerp(1f, minAlpha, distUi); 
+                c.a = Mathf.Lerp(1f, minAlpha, heightRatio); 
                 shadowMaterial.color = c;
             }
         }
