@@ -55,8 +55,7 @@ public class RacingCamera : MonoBehaviour
         {
             // Nabourali jsme se celou koulí do stěny. Zastavíme se u místa dotyku s malou korekturou,
             // abychom se nedívali do textury budovy.
-            Vector3 offsetPoint = hit.point + (hit.normal * wallOffset);
-            targetPosition = offsetPoint;
+            targetPosition = hit.point + (hit.normal * wallOffset);
         }
 
         // 4. Aplikace pohybu (SmoothDamp, aby se kamera netřásla)

@@ -29,12 +29,11 @@ public class Upgrade_Ptak : MonoBehaviour
         if (!p.isGrounded)
         {
             Vector3 v = rb.linearVelocity;
-            float y = v.y;
 
             // Turns airborne velocity toward the car's heading while keeping its horizontal speed and
             // vertical part, letting the car steer in the air.
             Vector3 forwardOnly = p.transform.forward * new Vector3(v.x, 0f, v.z).magnitude;
-            forwardOnly.y = y;
+            forwardOnly.y = v.y;
 
             rb.linearVelocity = Vector3.Lerp(v, forwardOnly, 2.5f * Time.fixedDeltaTime);
         }
