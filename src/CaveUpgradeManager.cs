@@ -30,9 +30,6 @@ public class CaveUpgradeManager : MonoBehaviour
         UpgradeType option1 = UpgradeType.None;
         UpgradeType option2 = UpgradeType.None;
 
-
-
-
         // --- HLEDÁ ROZHODNUTÍ, JESTLI LOGICKÉ, NEBO NAHODILÉ ---
         bool useSmartRoll = (Random.Range(0, 100) < smartRollChance);
 
@@ -82,8 +79,6 @@ public class CaveUpgradeManager : MonoBehaviour
             rightCaveUpgrade = option1;
         }
         // Aktualizuje cedule u vchodů, aby hráč věděl, co v jeskyni najde
-
-
         CaveSignManager signManager = GetComponent<CaveSignManager>();
         if (signManager != null)
         {
@@ -92,7 +87,7 @@ public class CaveUpgradeManager : MonoBehaviour
         }
         else
         {
-            Debug.LogError("<color=red>[JESKYNĚ ERROR] Skript CaveSignController nebyl nalezen na stejném objektu!</color>");
+            Debug.LogError("<color=red>[JESKYNĚ ERROR] Skript CaveSignManager nebyl nalezen na stejném objektu!</color>");
         }
     }
 }

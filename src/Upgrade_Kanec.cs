@@ -77,7 +77,7 @@ public class Upgrade_Kanec : MonoBehaviour
         }
     }
 
-    // FUNKCE: Tuhle metodu bude umět volat Bot (AICarController), aby se Kanec rozhodl vystřelit sám
+    // FUNKCE: Tuhle metodu bude umět volat Bot (BotBrain), aby se Kanec rozhodl vystřelit sám
     public void BotUseAbility()
     {
         if (hasUpgrade && !isUpgradeActive && !isCooldown)
