@@ -205,30 +205,30 @@ public class BotBrain : MonoBehaviour
         if (weatherManager != null)
         {
             // Zjednodušené vyhodnocení aktivních efektů
-            bool jOwned = (jesterka != null && jesterka.isUpgradeActive);
-            bool cOwned = (chrt != null && chrt.isUpgradeActive);
-            bool kOwned = (kanec != null && kanec.isUpgradeActive);
+            bool jesterkaActive = (jesterka != null && jesterka.isUpgradeActive);
+            bool chrtActive = (chrt != null && chrt.isUpgradeActive);
+            bool kanecActive = (kanec != null && kanec.isUpgradeActive);
             
             // Déšť
             if (weatherManager.currentWeather == WeatherType.Rain)
             {
                 // Multipliers stack: rain without Jesterka and an active Kanec gives 0.7 times
                 // 0.9, about 0.63.
-                if (!jOwned) finalSpeedMultiplier *= 0.7f; // Brzdí
+                if (!jesterkaActive) finalSpeedMultiplier *= 0.7f; // Brzdí
             }
             // Jasno
             else if (weatherManager.currentWeather == WeatherType.Clear)
             {
-                if (cOwned) finalSpeedMultiplier *= 1.2f; // Akcelerace!
+                if (chrtActive) finalSpeedMultiplier *= 1.2f; // Akcelerace!
             }
             // Noc
             else if (weatherManager.currentWeather == WeatherType.Night)
             {
-                if (!kOwned) finalSpeedMultiplier *= 0.8f;
+                if (!kanecActive) finalSpeedMultiplier *= 0.8f;
             }
             
             // Aktivní Kanec bota mírně zpomalí
-            if (kOwned) finalSpeedMultiplier *= 0.9f;
+            if (kanecActive) finalSpeedMultiplier *= 0.9f;
         }
 
         // Sharp bends above 35 degrees cut throttle to 65%, but only on the ground.

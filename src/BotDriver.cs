@@ -67,16 +67,16 @@ public class BotDriver : MonoBehaviour
         // value.
         float targetTurnSpeed = 5f; // Výchozí rychlost zatáčení
 
-        bool hasJesterka = jesterka != null && jesterka.isUpgradeActive;
-        bool hasChrt = chrt != null && chrt.isUpgradeActive;
-        bool hasKanec = kanec != null && kanec.isUpgradeActive;
+        bool jesterkaActive = jesterka != null && jesterka.isUpgradeActive;
+        bool chrtActive = chrt != null && chrt.isUpgradeActive;
+        bool kanecActive = kanec != null && kanec.isUpgradeActive;
 
         // Vyhodnocení počasí
         if (weatherManager != null)
         {
             if (weatherManager.currentWeather == WeatherType.Rain)
             {
-                if (hasJesterka)
+                if (jesterkaActive)
                 {
                     targetTurnSpeed = 8f; // Ještěrka dokáže v dešti zatáčet skoro jako za sucha
                 }
@@ -90,7 +90,7 @@ public class BotDriver : MonoBehaviour
             else if (weatherManager.currentWeather == WeatherType.Clear)
             {
                 // Za jasna Chrt zrychluje
-                if (hasChrt)
+                if (chrtActive)
                 {
                     targetSpeed *= 1.3f;
                 }
@@ -98,7 +98,7 @@ public class BotDriver : MonoBehaviour
             else if (weatherManager.currentWeather == WeatherType.Night)
             {
                 // V noci bez Kance zpomalí
-                if (!hasKanec)
+                if (!kanecActive)
                 {
                     targetSpeed *= 0.8f;
                 }
@@ -106,7 +106,7 @@ public class BotDriver : MonoBehaviour
         }
 
         // Aktivní Kanec bota zpomalí
-        if (hasKanec)
+        if (kanecActive)
         {
             targetSpeed *= 0.85f;
         }
